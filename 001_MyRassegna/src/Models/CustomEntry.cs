@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace MyRassegna.Models
+{
+    public class CustomEntry : Entry
+    {
+        public CustomEntry()
+        {
+            TextColor = Color.White;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace MyRassegna.Models
+{
+    public class ExtendedWebView : WebView
+    {
+        public ExtendedWebView()
+        {
+        }
+    }
+}
