@@ -57,7 +57,7 @@ namespace MyRassegna
 
                     // Settings are loaded before Username is read, so the token is sent under the
                     // user saved on the device.
-                    Impostazioni imp = new Impostazioni();
+                    Models.Impostazioni imp = new Models.Impostazioni();
                     imp.Load();
                     myRassegna.UpdateToken(imp.Username, PushToken);
                 };
@@ -114,7 +114,7 @@ namespace MyRassegna
                 CrossFirebaseCloudMessaging.Current.OnTokenRefresh += (s, p) =>
                 {
 
-                    Impostazioni imp = new Impostazioni();
+                    Models.Impostazioni imp = new Models.Impostazioni();
                     imp.Load();
                     myRassegna.UpdateToken(imp.Username, p.Token);
                 };

@@ -48,7 +48,7 @@ namespace MyRassegna
         {
             base.OnAppearing();
 
-            Impostazioni imp = new Impostazioni();
+            Models.Impostazioni imp = new Models.Impostazioni();
             imp.Load();
 
             ColorGray = Color.FromHex(imp.ColorGray);

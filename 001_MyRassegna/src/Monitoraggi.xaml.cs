@@ -42,7 +42,7 @@ namespace MyRassegna
             base.OnBindingContextChanged();
 
             ///////////// setto le impostazioni accessibilità dei font e colori /////////////////
-            Impostazioni imp = new Impostazioni();
+            Models.Impostazioni imp = new Models.Impostazioni();
             imp.Load();
             ColorGray = Color.FromHex(imp.ColorGray);
             ColorTitle = Color.FromHex(imp.ColorTitle);

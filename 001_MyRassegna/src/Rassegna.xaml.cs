@@ -29,6 +29,7 @@ namespace MyRassegna
             lRassegna.clear = new Command((object s) => { resetta_Clicked(s, EventArgs.Empty); });
             lRassegna.clear_autore = new Command((object s) => { resetta_autore_Clicked(s, EventArgs.Empty); });
             lRassegna.clear_fonte = new Command((object s) => { resetta_fonte_Clicked(s, EventArgs.Empty); });
+            MessagingCenter.Subscribe<SelectArgomento>(this, "Hi", ed);
 
             Models.Impostazioni appSetting = new Models.Impostazioni();
             appSetting.Load();
@@ -317,8 +318,7 @@ namespace MyRassegna
 
         async void BtnArgomento_Clicked(object sender, EventArgs e)
         {
-            App.tagList = new List<Models.TagItem>(App.myRassegna.tagsList);
-            await Navigation.PushModalAsync(new SelectArgomento(ed));
+            await Navigation.PushModalAsync(new SelectArgomento());
         }
 
         private void ed(SelectArgomento sender1)

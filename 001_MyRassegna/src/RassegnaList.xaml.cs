@@ -1,5 +1,4 @@
 using System;
-using MyRassegna.Pages;
 
 using System.Collections.Generic;
 
@@ -10,8 +9,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using System.Linq;
 using System.Threading.Tasks;
 using MyRassegna.Models;
-using MyRassegna.DataBase;
-using MyRassegna.Chiamate;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
@@ -64,7 +61,7 @@ namespace MyRassegna
                 completo = her.completo,
                 tipoFonte = her.tipoFonte
             };
-            Navigation.PushAsync(new Pages.Dettaglio());
+            Navigation.PushAsync(new Dettaglio());
         }
         async void load()
         {

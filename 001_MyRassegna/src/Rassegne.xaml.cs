@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 using MyRassegna.Models;
 using Newtonsoft.Json;
@@ -68,7 +67,7 @@ namespace MyRassegna
         {
             base.OnBindingContextChanged();
 
-            Impostazioni impostazioni = new Impostazioni();
+            Models.Impostazioni impostazioni = new Models.Impostazioni();
             impostazioni.Load();
 
             ColorGray = Color.FromHex(impostazioni.ColorGray);
@@ -265,7 +264,7 @@ namespace MyRassegna
         public void getCapitoli()
         {
 
-            Impostazioni impostazioni = new Impostazioni();
+            Models.Impostazioni impostazioni = new Models.Impostazioni();
             impostazioni.Load();
 
             string Utente;

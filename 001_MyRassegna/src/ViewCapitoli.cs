@@ -177,7 +177,7 @@ namespace MyRassegna
         public void getCapitoli()
         {
 
-            Impostazioni im = new Impostazioni();
+            Models.Impostazioni im = new Models.Impostazioni();
             im.Load();
 
 			string user = "";

@@ -5,6 +5,8 @@ using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using MyRassegna.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MyRassegna.Droid.CustomWebRequest))]
+
 namespace MyRassegna.Droid
 {
     public class CustomWebRequest : ICustomWebRequest
@@ -31,6 +33,9 @@ namespace MyRassegna.Droid
         /// </summary>
         public void Create(string requestUriString, string contentType, string Method, long Length = -1)
         {
+            // MYRASSEGNA_SERVER (e.g. http://127.0.0.1:5080) points every request at that server, keeping the URL's path.
+            string server = Environment.GetEnvironmentVariable("MYRASSEGNA_SERVER");
+            if (!string.IsNullOrEmpty(server)) requestUriString = server.TrimEnd('/') + new Uri(requestUriString).PathAndQuery;
             httpJsonPost = (HttpWebRequest)WebRequest.Create(requestUriString);
             httpJsonPost.ContentType = contentType;
             httpJsonPost.Method = Method;

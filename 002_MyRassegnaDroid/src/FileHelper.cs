@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using MyRassegna.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MyRassegna.Droid.FileHelper))]
+
 namespace MyRassegna.Droid
 {
     internal class FileHelper : IFileHelper
