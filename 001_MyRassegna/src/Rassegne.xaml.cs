@@ -39,8 +39,6 @@ namespace MyRassegna
             mvd.search = new Command(s => filtra_Clicked(s, EventArgs.Empty));
             mvd.clear = new Command(s => resetta_Clicked(s, EventArgs.Empty));
 
-            load();
-
             if (Application.Current.RequestedTheme == OSAppTheme.Dark)
             {
                 listView.BackgroundColor = Color.White;
@@ -150,7 +148,7 @@ namespace MyRassegna
         }
 
         /// <summary>
-        /// This runs both from the constructor and from OnAppearing, so the first display fetches
+        /// This runs from OnAppearing only, so each display fetches once and no review is stored
         /// twice.
         /// </summary>
         async void load()

@@ -149,7 +149,8 @@ namespace Xamarin.Forms.Platform.Android
             shown.IsPlatformEnabled = true;
             Screen.CurrentPage = shown;
             Screen.Show("page", shown.GetType().FullName + (string.IsNullOrEmpty(shown.Title) ? "" : " \"" + shown.Title + "\""));
-            page.SendAppearing();
+            try { page.SendAppearing(); }
+            catch (Exception e) { Screen.Crash(e); throw; } // an app that throws here is closed on Android
         }
 
         public IReadOnlyList<Page> ModalStack => modals;
@@ -183,6 +184,20 @@ namespace Xamarin.Forms.Platform.Android
         public Task PushAsync(Page page) => PopAsync();
         public Task PushAsync(Page page, bool animated) => PopAsync();
         public void RemovePage(Page page) => throw new InvalidOperationException("Use the NavigationPage's Navigation");
+    }
+
+    /// <summary>The application's own storage (image cache): a folder in the app's files folder.</summary>
+    sealed class AppStorage : IIsolatedStorageFile
+    {
+        readonly string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), ".storage");
+
+        string Full(string path) => Path.Combine(root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     sealed class SystemResourcesProvider : ISystemResourcesProvider
@@ -238,7 +253,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
         public void OpenUriAction(Uri uri) => Screen.Show("open", uri.ToString());
 

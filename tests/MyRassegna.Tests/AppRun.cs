@@ -27,7 +27,10 @@ namespace MyRassegna.Tests
     public sealed class AppRun : IDisposable
     {
         public const string User = "mario.rossi@example.org", Password = "Rossi-2026";
-        public static readonly Backend Server = StartServer();
+        public static readonly Backend Server;
+
+        /// <summary>Every request of the app goes to the backend stand-in, from the first start on.</summary>
+        static AppRun() { Server = StartServer(); }
 
         public string Home { get; }
         public MainActivity Activity { get; private set; }
@@ -116,6 +119,9 @@ namespace MyRassegna.Tests
         public void TapImage(string source) => Tap(Ui(() => All<Image>(Screen.CurrentPage).First(i => i.Source is FileImageSource f && f.File == source)));
 
         public void Toolbar(string name) => Ui(() => ((IMenuItemController)Screen.CurrentPage.ToolbarItems.First(t => t.Text == name || t.IconImageSource is FileImageSource f && f.File == name)).Activate());
+
+        /// <summary>The back button, as Android's platform passes it to the main page.</summary>
+        public void Back() => Ui(() => Application.Current.MainPage.SendBackButtonPressed());
 
         public void Select(ListView list, object item) => Ui(() => list.SelectedItem = item);
 
