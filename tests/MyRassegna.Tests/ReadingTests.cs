@@ -28,7 +28,7 @@ namespace MyRassegna.Tests
             var list = List(app);
             app.Select(list, app.Items<clItemMonitoraggio>(list).Single(m => m.lower == "comune-demo"));
             var page = app.WaitFor<Rassegne>();
-            app.WaitUntil(() => List(app).ItemsSource.Cast<object>().Any(), "reviews");
+            app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && List(app).ItemsSource != null, "reviews");
             return page;
         }
 
@@ -43,7 +43,7 @@ namespace MyRassegna.Tests
         internal static Rassegna OpenChapter(AppRun app, string capitolo)
         {
             app.WaitFor<Rassegne>();
-            app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible, "reviews");
+            app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && List(app).ItemsSource != null, "reviews");
             var list = List(app);
             app.Select(list, app.Items<myItemRassegne>(list).Single(r => r.id == 102));
             app.WaitFor<ViewCapitoli>();
