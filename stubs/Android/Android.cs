@@ -157,7 +157,7 @@ namespace Android.Content
         {
             var text = Action + (Type != null ? " type=" + Type : "");
             foreach (var key in extras.KeySet()) text += "\n  " + key + "=" + extras.GetString(key);
-            return inner == null ? text : text + "\n  " + inner.ToString().Replace("\n", "\n  ");
+            return inner == null ? text : text + "\n" + inner;
         }
     }
 }

@@ -125,15 +125,27 @@ namespace Xamarin.Forms.Platform.Android
             root = application.MainPage;
             if (root is INavigationPageController navigation)
             {
-                navigation.PushRequested += (s, e) => Switch(navigation.Peek(1), e.Page);
-                navigation.PopRequested += (s, e) => Switch(e.Page, navigation.Peek(1));
-                navigation.PopToRootRequested += (s, e) => Switch(navigation.Peek(0), navigation.Pages.First());
+                navigation.PushRequested += (s, e) => e.Task = Later(navigation.Peek(1), e.Page);
+                navigation.PopRequested += (s, e) => e.Task = Later(e.Page, navigation.Peek(1));
+                navigation.PopToRootRequested += (s, e) => e.Task = Later(navigation.Peek(0), navigation.Pages.First());
                 navigation.InsertPageBeforeRequested += (s, e) => e.Page.IsPlatformEnabled = true;
             }
             Show(root);
         }
 
         Page Top => modals.Count > 0 ? modals[modals.Count - 1] : root;
+
+        /// <summary>As on Android, a page transition ends after the current work on the UI thread.</summary>
+        static Task<bool> Later(Page hidden, Page shown)
+        {
+            var done = new TaskCompletionSource<bool>();
+            Looper.MainLooper.Post(() =>
+            {
+                try { Switch(hidden, shown); done.SetResult(true); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            return done.Task;
+        }
 
         static void Switch(Page hidden, Page shown)
         {
@@ -162,8 +174,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             var hidden = Top;
             modals.Add(page);
-            Switch(hidden, page);
-            return Task.CompletedTask;
+            return Later(hidden, page);
         }
 
         public Task<Page> PopModalAsync() => PopModalAsync(true);
@@ -172,8 +183,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             var page = Top;
             modals.Remove(page);
-            Switch(page, Top);
-            return Task.FromResult(page);
+            return Later(page, Top).ContinueWith(t => page, TaskContinuationOptions.ExecuteSynchronously);
         }
 
         public void InsertPageBefore(Page page, Page before) => throw new InvalidOperationException("Use the NavigationPage's Navigation");
