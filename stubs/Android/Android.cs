@@ -19,7 +19,7 @@ namespace Android.OS
         public ICollection<string> KeySet() => values.Keys;
     }
 
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
+    public enum BuildVersionCodes { O = 26, R = 30 }
 
     public static class Build
     {
@@ -127,8 +127,6 @@ namespace Android.Content
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
 
         readonly Bundle extras = new Bundle();
@@ -167,7 +165,7 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { Multiple = 0, SingleTop = 1 }
 }
 
 namespace Android.App
@@ -178,8 +176,6 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnNewIntent(Intent intent) { }
-
-        public void RunOnUiThread(Action action) => Looper.MainLooper.Post(action);
 
         /// <summary>The host's part: creates the activity on the main thread and runs its OnCreate.</summary>
         public static T Launch<T>(Intent intent) where T : Activity, new()

@@ -27,8 +27,6 @@ namespace Xamarin.Forms
 
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         /// <summary>The activity passed to Init.</summary>
         public static Context Context { get; private set; }
 
@@ -38,7 +36,6 @@ namespace Xamarin.Forms
             Device.PlatformServices = new Platform.Android.AndroidPlatformServices(Looper.MainLooper);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.SystemResourcesProvider>();
-            IsInitialized = true;
         }
     }
 }

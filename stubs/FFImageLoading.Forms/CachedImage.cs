@@ -44,9 +44,7 @@ namespace FFImageLoading.Forms.Platform
 {
     public static class CachedImageRenderer
     {
-        public static bool IsInitialized { get; private set; }
-
-        public static void Init(bool? enableFastRenderer) => IsInitialized = true;
+        public static void Init(bool? enableFastRenderer) { }
 
         public static void InitImageViewHandler() { }
     }

@@ -63,6 +63,9 @@ namespace MyRassegna.Tests
             var settings = File.ReadAllText(Path.Combine(app.AppFolder, "settings.ini"));
             Assert.Contains(AppRun.User, settings);
             Assert.Equal(Plugin.PushNotification.CrossPushNotification.Current.Token, AppRun.Server.Tokens[AppRun.User]);
+            app.Launch();
+            app.WaitFor<MainPage>();
+            Assert.Equal(AppRun.User, app.Find<Entry>("User").Text);
         }
 
         [Fact]
