@@ -91,7 +91,7 @@ namespace Xamarin.Forms.Platform.Android
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
 
-        Platform platform;
+        Platform platform; // lives with the activity: MessagingCenter holds its subscribers weakly
 
         protected override void OnCreate(Bundle savedInstanceState) { }
 
