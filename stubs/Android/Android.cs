@@ -141,7 +141,6 @@ namespace Android.Content
         public Bundle Extras => extras.KeySet().Count == 0 ? null : extras;
 
         public Intent PutExtra(string name, string value) { extras.PutString(name, value); return this; }
-        public string GetStringExtra(string name) => extras.GetString(name);
         public Intent SetType(string type) { Type = type; return this; }
 
         public static Intent CreateChooser(Intent target, string title)

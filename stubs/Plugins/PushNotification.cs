@@ -49,8 +49,9 @@ namespace Plugin.PushNotification
 
         public string Token { get; private set; }
         public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
-        public event EventHandler<PushNotificationDataEventArgs> OnNotificationReceived;
-        public event EventHandler<PushNotificationDataEventArgs> OnNotificationDeleted;
+        // Nothing receives or deletes notifications on this host.
+        public event EventHandler<PushNotificationDataEventArgs> OnNotificationReceived { add { } remove { } }
+        public event EventHandler<PushNotificationDataEventArgs> OnNotificationDeleted { add { } remove { } }
 
         public event EventHandler<PushNotificationDataEventArgs> OnNotificationOpened
         {
