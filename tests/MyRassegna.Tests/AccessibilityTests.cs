@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -13,6 +12,12 @@ namespace MyRassegna.Tests
         static void TapRow(AppRun app, string text)
         {
             app.WaitFor<MainPage>();
+            Menu(app, text);
+        }
+
+        /// <summary>Opens the modal from the current page's toolbar and taps the row with the given text.</summary>
+        static void Menu(AppRun app, string text)
+        {
             app.Toolbar("Accessibility");
             TapRowOfModal(app, text);
             app.WaitUntil(() => !(Screen.CurrentPage is Accessibility), "modal closed");
@@ -88,38 +93,47 @@ namespace MyRassegna.Tests
             app.WaitFor<MainPage>();
         }
 
-        /// <summary>
-        /// No control of these pages opens the accessibility modal (gaps.md: their handlers stay unwired), so the
-        /// page's own handler opens it; Leggi then makes that page speak when it shows again.
-        /// </summary>
-        static void Leggi(AppRun app, Page page)
-        {
-            app.Ui(() => page.GetType().GetMethod("Accessibility_Activated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { null, System.EventArgs.Empty }));
-            TapRowOfModal(app, "Leggi");
-        }
-
         [Fact]
         public void Leggi_ReadingPagesSpeakTheirContent()
         {
             using var app = new AppRun();
-            Leggi(app, ReadingTests.Login(app));
+            ReadingTests.Login(app);
+            Menu(app, "Leggi");
             app.WaitForLine("[tts] Monitoraggi.Comune di Demo.Monitor del web.");
 
             var list = ReadingTests.List(app);
             app.Select(list, app.Items<Models.clItemMonitoraggio>(list).First());
-            var rassegne = app.WaitFor<Rassegne>();
+            app.WaitFor<Rassegne>();
             app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && ReadingTests.List(app).ItemsSource != null, "reviews");
-            Leggi(app, rassegne);
+            Menu(app, "Leggi");
             app.WaitForLine("[tts] Rassegna del 10/12/2026.Rassegna del 09/12/2026.Rassegna del 08/12/2026.");
 
-            var rassegna = ReadingTests.OpenChapter(app, "Giunta");
-            Leggi(app, rassegna);
+            ReadingTests.OpenChapter(app, "Giunta");
+            Menu(app, "Leggi");
             app.WaitForLine("[tts] Bilancio, il sindaco difende i tagli. di Anna Neri.10/12/2026.Il consiglio vota la mozione sul verde. di Sara Galli.10/12/2026.Cassa integrazione per duecento operai..10/12/2026.");
 
             list = ReadingTests.List(app);
             app.Select(list, app.Items<myItemRassegna>(list).Single());
-            Leggi(app, app.WaitFor<Dettaglio>());
+            app.WaitFor<Dettaglio>();
+            Menu(app, "Leggi");
             app.WaitForLine("[tts] <p>Il sindaco difende il Bilancio: i tagli riguardano solo le spese correnti del bilancio.</p>");
+        }
+
+        [Fact]
+        public void HighContrast_FromViewCapitoliMenu_RecoloursRassegne()
+        {
+            using var app = new AppRun();
+            ReadingTests.OpenRassegne(app);
+            var list = ReadingTests.List(app);
+            app.Select(list, app.Items<myItemRassegne>(list).Single(r => r.id == 102));
+            app.WaitFor<ViewCapitoli>();
+            Menu(app, "Contrasto elevato");
+            app.WaitFor<ViewCapitoli>();
+            app.Back();
+            app.WaitFor<Rassegne>();
+            app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && ReadingTests.List(app).ItemsSource != null, "reviews");
+            Assert.Equal(Color.FromHex("000000"), app.Find<Grid>("myGrid").BackgroundColor);
+            Assert.All(app.Items<myItemRassegne>(ReadingTests.List(app)), r => Assert.Equal(Color.FromHex("0080FF"), r.TextColor));
         }
     }
 }
