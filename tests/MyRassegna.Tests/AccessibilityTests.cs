@@ -103,8 +103,7 @@ namespace MyRassegna.Tests
 
             var list = ReadingTests.List(app);
             app.Select(list, app.Items<Models.clItemMonitoraggio>(list).First());
-            app.WaitFor<Rassegne>();
-            app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && ReadingTests.List(app).ItemsSource != null, "reviews");
+            ReadingTests.WaitForRassegne(app);
             Menu(app, "Leggi");
             app.WaitForLine("[tts] Rassegna del 10/12/2026.Rassegna del 09/12/2026.Rassegna del 08/12/2026.");
 
@@ -124,14 +123,11 @@ namespace MyRassegna.Tests
         {
             using var app = new AppRun();
             ReadingTests.OpenRassegne(app);
-            var list = ReadingTests.List(app);
-            app.Select(list, app.Items<myItemRassegne>(list).Single(r => r.id == 102));
-            app.WaitFor<ViewCapitoli>();
+            ReadingTests.OpenCapitoli(app);
             Menu(app, "Contrasto elevato");
             app.WaitFor<ViewCapitoli>();
             app.Back();
-            app.WaitFor<Rassegne>();
-            app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && ReadingTests.List(app).ItemsSource != null, "reviews");
+            ReadingTests.WaitForRassegne(app);
             Assert.Equal(Color.FromHex("000000"), app.Find<Grid>("myGrid").BackgroundColor);
             Assert.All(app.Items<myItemRassegne>(ReadingTests.List(app)), r => Assert.Equal(Color.FromHex("0080FF"), r.TextColor));
         }

@@ -27,6 +27,12 @@ namespace MyRassegna.Tests
             Login(app);
             var list = List(app);
             app.Select(list, app.Items<clItemMonitoraggio>(list).Single(m => m.lower == "comune-demo"));
+            return WaitForRassegne(app);
+        }
+
+        /// <summary>Waits for the reviews page and its reviews once loaded.</summary>
+        internal static Rassegne WaitForRassegne(AppRun app)
+        {
             var page = app.WaitFor<Rassegne>();
             app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && List(app).ItemsSource != null, "reviews");
             return page;
@@ -39,15 +45,20 @@ namespace MyRassegna.Tests
             return OpenChapter(app, capitolo);
         }
 
+        /// <summary>From the reviews once loaded, opens the chapters of review 102.</summary>
+        internal static ViewCapitoli OpenCapitoli(AppRun app)
+        {
+            WaitForRassegne(app);
+            var list = List(app);
+            app.Select(list, app.Items<myItemRassegne>(list).Single(r => r.id == 102));
+            return app.WaitFor<ViewCapitoli>();
+        }
+
         /// <summary>From the reviews once loaded, opens the chapters of review 102 and then the articles of one chapter.</summary>
         internal static Rassegna OpenChapter(AppRun app, string capitolo)
         {
-            app.WaitFor<Rassegne>();
-            app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible && List(app).ItemsSource != null, "reviews");
+            OpenCapitoli(app);
             var list = List(app);
-            app.Select(list, app.Items<myItemRassegne>(list).Single(r => r.id == 102));
-            app.WaitFor<ViewCapitoli>();
-            list = List(app);
             app.Select(list, app.Items<clCapitolo>(list).Single(c => c.capitolo == capitolo));
             var page = app.WaitFor<Rassegna>();
             app.WaitUntil(() => !app.Find<Label>("txtloading").IsVisible, "articles");
@@ -128,9 +139,7 @@ namespace MyRassegna.Tests
         {
             using var app = new AppRun();
             OpenRassegne(app);
-            var list = List(app);
-            app.Select(list, app.Items<myItemRassegne>(list).Single(r => r.id == 102));
-            app.WaitFor<ViewCapitoli>();
+            OpenCapitoli(app);
             var chapters = app.Items<clCapitolo>(List(app));
             Assert.Equal(new[] { "Politica", "Giunta", "Consiglio comunale", "Economia", "Lavoro", "Sport" }, chapters.Select(c => c.capitolo));
             Assert.Equal(new[] { "(0)", "(1)", "(1)", "(0)", "(1)", "(0)" }, chapters.Select(c => c.sNumero));
