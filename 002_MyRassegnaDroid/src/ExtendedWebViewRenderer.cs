@@ -12,10 +12,9 @@ namespace MyRassegna.Droid
     {
         private Android.Webkit.WebView _webView;
         /// <summary>
-        /// Static, so the client updates whichever ExtendedWebView was attached most recently, not
-        /// necessarily the one that loaded the page.
+        /// The ExtendedWebView this renderer draws, which its client resizes when the page has loaded.
         /// </summary>
-        private static ExtendedWebView _xwebView;
+        private ExtendedWebView _xwebView;
 
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
@@ -28,15 +27,17 @@ namespace MyRassegna.Droid
             {
                 // The client is only set on the first attach, so reusing the renderer does not
                 // replace it.
-                _webView.SetWebViewClient(new ExtendedWebViewClient());
+                _webView.SetWebViewClient(new ExtendedWebViewClient { renderer = this });
             }
         }
 
         private class ExtendedWebViewClient : WebViewClient
         {
+            public ExtendedWebViewRenderer renderer;
+
             public async override void OnPageFinished(Android.Webkit.WebView view, string url)
             {
-                if (_xwebView != null)
+                if (renderer._xwebView != null)
                 {
                     var retries = 10;
 
@@ -48,7 +49,7 @@ namespace MyRassegna.Droid
                         await Task.Delay(100);
                     }
 
-                    _xwebView.HeightRequest = view.ContentHeight;
+                    renderer._xwebView.HeightRequest = view.ContentHeight;
                 }
                 base.OnPageFinished(view, url);
             }

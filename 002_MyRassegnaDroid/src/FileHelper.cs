@@ -30,9 +30,11 @@ namespace MyRassegna.Droid
             // an exception.
             try
             {
-                var sr = new StreamReader(filePath);
-                fileData = sr.ReadToEnd();
-                sr.Close();
+                using (var sr = new StreamReader(filePath))
+                {
+                    fileData = sr.ReadToEnd();
+                    sr.Close();
+                }
 
                 return true;
             }
@@ -48,9 +50,11 @@ namespace MyRassegna.Droid
             try
             {
                 // StreamWriter overwrites an existing file instead of appending.
-                var sw = new StreamWriter(filePath);
-                sw.Write(fileData);
-                sw.Close();
+                using (var sw = new StreamWriter(filePath))
+                {
+                    sw.Write(fileData);
+                    sw.Close();
+                }
 
                 return true;
             }

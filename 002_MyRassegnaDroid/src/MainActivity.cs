@@ -13,7 +13,6 @@ using System.Net.Http;
 
 namespace MyRassegna.Droid
 {
-    [Service(Exported = false)]
     [Activity(Label = "MyRassegna", Icon = "@drawable/icon", Theme = "@style/MainTheme", MainLauncher = true, Exported = true, LaunchMode = Android.Content.PM.LaunchMode.SingleTop, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : FormsAppCompatActivity
     {

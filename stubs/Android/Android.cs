@@ -207,12 +207,6 @@ namespace Android.App
         public Content.PM.LaunchMode LaunchMode { get; set; }
         public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
     }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ServiceAttribute : Attribute
-    {
-        public bool Exported { get; set; }
-    }
 }
 
 namespace Android.Graphics
