@@ -25,8 +25,6 @@ namespace MyRassegna
             ColorTitle = Color.FromHex(impo.ColorTitle);
             ColorText = Color.FromHex(impo.ColorText);
             ColorBack = Color.FromHex(impo.ColorBack);
-            // The stored size replaces any in-memory size each time this page is built.
-            App.FontSize = impo.FontSize;
             if (App.bGray)
             {
                 myStk.BackgroundColor = ColorGray;
@@ -82,7 +80,7 @@ namespace MyRassegna
 
         private async void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
         {
-            App.FontSize /= 2;
+            if (App.FontSize > 1) App.FontSize /= 2;
             await Navigation.PopModalAsync();
         }
 

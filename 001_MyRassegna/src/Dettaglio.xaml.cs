@@ -56,10 +56,6 @@ namespace MyRassegna
             ColorText = Color.FromHex(imp.ColorText);
             ColorBack = Color.FromHex(imp.ColorBack);
 
-            // Every appearance resets the scale to the saved setting. Any earlier change to
-            // App.FontSize is overwritten here.
-            App.FontSize = imp.FontSize;
-
             art = new myArticolo
             {
                 id = App.SelArticolo.id,
@@ -92,7 +88,10 @@ namespace MyRassegna
                 {
                     strIndex = html.IndexOf(App.SearchText, strIndex, System.StringComparison.OrdinalIgnoreCase);
 
-                    if (strIndex != -1)
+                    // A match inside a tag is skipped up to the tag's end, so the markup stays whole.
+                    if (strIndex != -1 && html.LastIndexOf('<', strIndex) > html.LastIndexOf('>', strIndex))
+                        strIndex = html.IndexOf('>', strIndex);
+                    else if (strIndex != -1)
                     {
                         string alwaysLowerFind = html.Substring(strIndex, App.SearchText.Length);
 
@@ -175,7 +174,7 @@ namespace MyRassegna
                 // article again.
                 App.bTTS = false;
                 // Reads the plain article text, without the highlight markup.
-                CrossTextToSpeech.Current.Speak(art.completo, pitch: (float)imp.Volume);
+                CrossTextToSpeech.Current.Speak(art.completo, volume: (float)imp.Volume);
             }
 
 
@@ -201,7 +200,7 @@ namespace MyRassegna
 
         private void Menu2_Activated(object sender, EventArgs e)
         {
-            App.FontSize = App.FontSize / 2;
+            if (App.FontSize > 1) App.FontSize = App.FontSize / 2;
             bfont = true;
             var newPage = new Dettaglio();
             Navigation.InsertPageBefore(newPage, this);

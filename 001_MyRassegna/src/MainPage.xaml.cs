@@ -50,9 +50,6 @@ namespace MyRassegna
 			ColorTitle = Color.FromHex(imp.ColorTitle);
 			ColorText = Color.FromHex(imp.ColorText);
 			ColorBack = Color.FromHex(imp.ColorBack);
-			// Each appearance takes the font scale from Impostazioni, replacing the value the
-			// constructor read from Accessibility.
-			App.FontSize = imp.FontSize;
 			// App.FontSize scales the platform default size. A factor of 2 on a default of 14
 			// gives 28.
 			this.User.FontSize = App.FontSize * Device.GetNamedSize(NamedSize.Default, typeof(Entry));
@@ -132,7 +129,7 @@ namespace MyRassegna
 				// The flag is cleared before speaking, so the greeting is read only once even if
 				// the page appears again while it is still speaking.
 				App.bTTS = false;
-				await CrossTextToSpeech.Current.Speak("MyRassegna. Entra. Entra come Ospite", null, (float)imp.Volume);
+				await CrossTextToSpeech.Current.Speak("MyRassegna. Entra. Entra come Ospite", null, volume: (float)imp.Volume);
 			}
 		}
 		private async void Entra_Clicked(object sender, EventArgs e)

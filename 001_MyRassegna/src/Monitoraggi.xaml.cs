@@ -49,8 +49,6 @@ namespace MyRassegna
             ColorText = Color.FromHex(imp.ColorText);
             ColorBack = Color.FromHex(imp.ColorBack);
 
-            App.FontSize = imp.FontSize;
-
             foreach (clItemMonitoraggio item in App.myRassegna.monitoraggi.Items)
             {
                 // The saved FontSize acts as a multiplier on the platform's Small label size, so

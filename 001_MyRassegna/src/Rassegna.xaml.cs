@@ -38,7 +38,6 @@ namespace MyRassegna
             ColorText = Color.FromHex(appSetting.ColorText); ColorBack = Color.FromHex(appSetting.ColorBack);
 
             Volume = appSetting.Volume;
-            App.FontSize = appSetting.FontSize;
 
             if (Xamarin.Forms.Application.Current.RequestedTheme == OSAppTheme.Dark)
             {
@@ -273,7 +272,7 @@ namespace MyRassegna
             App.selectedArgomento = "Seleziona Argomento";
             btnArgomento.Text = App.selectedArgomento;
 
-            if (fonte.SelectedIndex != 0) { listView.ItemsSource = lRassegna.Items.Where(i => ((i.tipoFonte.CompareTo(fonte.SelectedItem.ToString()) == 0))); }            
+            if (fonte.SelectedIndex > 0) { listView.ItemsSource = lRassegna.Items.Where(i => ((i.tipoFonte.CompareTo(fonte.SelectedItem.ToString()) == 0))); }            
         }
 
         void resetta_autore_Clicked(object sender, EventArgs e) { }
@@ -336,7 +335,7 @@ namespace MyRassegna
             else
             {
                 listView.BeginRefresh();
-                if (fonte.SelectedIndex != 0)
+                if (fonte.SelectedIndex > 0)
                 {
                     if (App.selectedArgomento != "" && App.selectedArgomento != "Seleziona Argomento") { listView.ItemsSource = lRassegna.Items.Where(i => (i.tag.CompareTo(App.selectedArgomento) == 0) && (i.tipoFonte.CompareTo(fonte.SelectedItem.ToString()) == 0)); }
                 }

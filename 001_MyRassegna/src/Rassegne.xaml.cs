@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.IO;
+using System.Net;
 using System.Text;
 using System.Linq;
 using System.Collections;
@@ -73,8 +74,6 @@ namespace MyRassegna
             ColorText = Color.FromHex(impostazioni.ColorText);
             ColorBack = Color.FromHex(impostazioni.ColorBack);
 
-            App.FontSize = impostazioni.FontSize;
-
             foreach (myItemRassegne i in mvd.Items)
             {
                 // Scales the platform's default label size by the stored factor. For example, a
@@ -142,7 +141,7 @@ namespace MyRassegna
                 (
                     tts, 
                     null,
-                    ((float)impostazioni.Volume)
+                    volume: ((float)impostazioni.Volume)
                 );
             }
         }
@@ -287,15 +286,15 @@ namespace MyRassegna
             request.Create("https://www.monitor-service.example/" + App.SelMonitoraggio + "/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
 
             // This needs App.SelRassegna, which is set when a row is selected. The values go into
-            // the form body exactly as stored.
-            String postData = "user_email=" + Utente + "&user_password=" + Password + "&issue=" + App.SelRassegna.id + "&action=capitoli";
+            // the form body URL-encoded.
+            String postData = "user_email=" + WebUtility.UrlEncode(Utente) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + App.SelRassegna.id + "&action=capitoli";
             byte[] byteArray = Encoding.UTF8.GetBytes(postData);
 
             request.WriteToStream(byteArray, 0, byteArray.Length);
 
             string result;
 
-            request.GetResponse(out result);
+            if (!request.GetResponse(out result)) result = "[]";
 
             // This replaces the chapters on the shared selected issue, which ViewCapitoli then
             // reads.

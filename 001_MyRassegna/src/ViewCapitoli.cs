@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -203,15 +204,15 @@ namespace MyRassegna
             request.Create("https://www.newsmonitor.example/" + monitoraggio + "/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
             // The issue id selects which issue's topics are returned, and action=capitoli asks for
             // the topic list.
-            string postData = "user_email=" + user + "&user_password=" + password + "&issue=" + App.SelRassegna.id.ToString() + "&action=capitoli";
+            string postData = "user_email=" + WebUtility.UrlEncode(user) + "&user_password=" + WebUtility.UrlEncode(password) + "&issue=" + App.SelRassegna.id.ToString() + "&action=capitoli";
 
             byte[] byteArray = Encoding.UTF8.GetBytes(postData);
             request.WriteToStream(byteArray, 0, byteArray.Length);
 
             string response;
-            request.GetResponse(out response);
+            if (!request.GetResponse(out response)) response = "[]";
 
-            // The response is expected to be a JSON array of topics.
+            // The response is expected to be a JSON array of topics; without one no topic is listed.
             App.SelRassegna.capitoli = JsonConvert.DeserializeObject<List<clCapitolo>>(response);
 
         }

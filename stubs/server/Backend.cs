@@ -137,14 +137,14 @@ namespace MyRassegna.Server
             public Refused(int status, string message) : base(message) { Status = status; }
         }
 
-        /// <summary>The app writes its form values as they are; they are read back the same way.</summary>
+        /// <summary>Reads a URL-encoded form as a web server does ('+' is a space).</summary>
         static Dictionary<string, string> ParseForm(string form)
         {
             var fields = new Dictionary<string, string>();
             foreach (var pair in form.Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
                 var parts = pair.Split('=', 2);
-                fields.TryAdd(Uri.UnescapeDataString(parts[0]), parts.Length > 1 ? Uri.UnescapeDataString(parts[1]) : "");
+                fields.TryAdd(WebUtility.UrlDecode(parts[0]), parts.Length > 1 ? WebUtility.UrlDecode(parts[1]) : "");
             }
             return fields;
         }

@@ -80,6 +80,25 @@ namespace MyRassegna.Tests
         }
 
         [Fact]
+        public void Entra_PasswordWithFormCharacters_ReadsTheReview()
+        {
+            var account = AppRun.Server.Data.Accounts.Single(a => a.Email == AppRun.User);
+            using var app = new AppRun();
+            try
+            {
+                account.Password = "Rossi&2026+";
+                app.WaitFor<MainPage>();
+                app.Ui(() => { app.Find<Entry>("User").Text = AppRun.User; app.Find<Entry>("Pass").Text = account.Password; });
+                app.Click("Entra");
+                app.WaitFor<Monitoraggi>();
+                app.Select(List(app), app.Items<clItemMonitoraggio>(List(app)).Single(m => m.lower == "comune-demo"));
+                OpenChapter(app, "Giunta");
+                Assert.Equal(new[] { 1021 }, app.Items<myItemRassegna>(List(app)).Select(a => a.id));
+            }
+            finally { account.Password = AppRun.Password; }
+        }
+
+        [Fact]
         public void Entra_WrongPassword_Alerts()
         {
             using var app = new AppRun();
@@ -208,7 +227,7 @@ namespace MyRassegna.Tests
         [Fact]
         public void Dettaglio_HighlightsSearch_PrevNext_OpensLinks()
         {
-            using var app = new AppRun();
+            using var app = new AppRun(folder => File.WriteAllText(Path.Combine(folder, "accessibility.ini"), "{\"FontSize\":2.0}"));
             OpenRassegna(app, "Giunta");
             var search = app.Ui(() => AppRun.All<CustomEntry>(Screen.CurrentPage).Single());
             app.Ui(() => search.Text = "bilancio");
@@ -218,6 +237,7 @@ namespace MyRassegna.Tests
             var html = app.Ui(() => ((HtmlWebViewSource)app.Find<WebView>("web").Source).Html);
             Assert.Contains("Il sindaco difende il <span style='background-color: yellow'>Bilancio</span>: i tagli riguardano solo le spese correnti del <span style='background-color: yellow'>bilancio</span>.", html);
             Assert.Equal("Bilancio, il sindaco difende i tagli", app.Find<Label>("titolo").Text);
+            Assert.Contains("font-size: 36", html);
 
             app.Click(app.Ui(() => AppRun.All<Button>(Screen.CurrentPage).First()));
             app.WaitForLine("[open] https://news.example/sindaco-tagli");

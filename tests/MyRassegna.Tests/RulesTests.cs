@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace MyRassegna.Tests
@@ -32,6 +35,43 @@ namespace MyRassegna.Tests
                 review.Articles[0].Titolo = title;
                 review.Modificato = modified;
             }
+        }
+
+        [Fact]
+        public void EmptyReview_ListsNoArticlesWithoutError()
+        {
+            var review = AppRun.Server.Data.Topics.Single(t => t.Lower == "comune-demo").Reviews.Single(r => r.Id == 102);
+            var articles = review.Articles;
+            using var app = new AppRun();
+            try
+            {
+                review.Articles = new List<Server.Article>();
+                ReadingTests.OpenRassegna(app, "Giunta");
+                Assert.Empty(app.Items<myItemRassegna>(ReadingTests.List(app)));
+                Assert.DoesNotContain(Screen.Lines, l => l.StartsWith("[alert]"));
+            }
+            finally { review.Articles = articles; }
+        }
+
+        [Fact]
+        public void Offline_StoredReviewsListed_ChaptersEmpty()
+        {
+            using var app = new AppRun();
+            ReadingTests.OpenRassegne(app);
+            app.Launch();
+            ReadingTests.Login(app);
+            var server = Environment.GetEnvironmentVariable("MYRASSEGNA_SERVER");
+            try
+            {
+                Environment.SetEnvironmentVariable("MYRASSEGNA_SERVER", "http://127.0.0.1:1");
+                var list = ReadingTests.List(app);
+                app.Select(list, app.Items<Models.clItemMonitoraggio>(list).Single(m => m.lower == "comune-demo"));
+                ReadingTests.WaitForRassegne(app);
+                Assert.Equal(new[] { 102, 101, 100 }, app.Items<myItemRassegne>(ReadingTests.List(app)).Select(r => r.id));
+                ReadingTests.OpenCapitoli(app);
+                Assert.Empty(app.Items<Models.clCapitolo>(ReadingTests.List(app)));
+            }
+            finally { Environment.SetEnvironmentVariable("MYRASSEGNA_SERVER", server); }
         }
     }
 }

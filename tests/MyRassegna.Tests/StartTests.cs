@@ -22,6 +22,7 @@ namespace MyRassegna.Tests
             Assert.True(App.bGray);
             Assert.False(App.ContrastoE);
             Assert.True(app.Find<Image>("Logo1").IsVisible);
+            Assert.Equal(28, app.Find<Button>("Entra").FontSize);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace MyRassegna.Models
         /// <summary>
         /// Attiva opzione di accessibilità Incremento Dimensione font
         /// </summary>
-        public float FontSize { get; set; }
+        public float FontSize { get; set; } = 1;
 
         /// <summary>
         /// Volume apssaggio dei pezzi sulla sintesi vocale

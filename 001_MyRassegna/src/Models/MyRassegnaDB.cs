@@ -43,6 +43,7 @@ namespace MyRassegna.Models
         public void DeleteDB()
         {
             var fhelper = DependencyService.Get<IFileHelper>();
+            connection?.Close();
             fhelper.DeleteFile(dbPath);
             myOpenOrCreate();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Text;
 
 using MyRassegna.Helpers;
@@ -71,7 +72,7 @@ namespace MyRassegna.Models
             // Create a request for the URL.
             ICustomWebRequest req = DependencyService.Get<ICustomWebRequest>(DependencyFetchTarget.NewInstance);
             req.Create("https://www.lorvilin.com/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
-            string str = "user_email=" + Username + "&token=" + Token + "&action=token";
+            string str = "user_email=" + WebUtility.UrlEncode(Username) + "&token=" + Token + "&action=token";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
             string strOut; bool err = req.GetResponse(out strOut);
@@ -91,7 +92,7 @@ namespace MyRassegna.Models
 
             req.Create("https://www.lorvilin.com/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
 
-            string str = "user_email=" + Username + "&user_password=" + Password + "&action=monitoraggi";
+            string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&action=monitoraggi";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
             string strOut; bool err = req.GetResponse(out strOut);
@@ -140,7 +141,7 @@ namespace MyRassegna.Models
                     }
                 }
             }
-            else
+            else if (i > 0)
             {
                 Impostazioni i1 = new Impostazioni();
                 i1.Load();
@@ -175,12 +176,13 @@ namespace MyRassegna.Models
 
             req.Create("https://www.lorvilin.com/" + App.SelMonitoraggio + "/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
 
-            string str = "user_email=" + Username + "&user_password=" + Password + "&action=ultimi7&num=30";
+            string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&action=ultimi7&num=30";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
             string strOut; bool err = req.GetResponse(out strOut);
 
-            List<ItemRassegne> tmp = JsonConvert.DeserializeObject<List<ItemRassegne>>(strOut);
+            // Without an answer the reviews already stored are listed.
+            List<ItemRassegne> tmp = err ? JsonConvert.DeserializeObject<List<ItemRassegne>>(strOut) : new List<ItemRassegne>();
             for (int i = 0; i < tmp.Count; i++)
             {
                 if (tmp[i].data != tmp[i].modificato)
@@ -221,7 +223,7 @@ namespace MyRassegna.Models
 
             req.Create("https://www.lorvilin.com/" + App.SelMonitoraggio + "/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
 
-            string str = "user_email=" + Username + "&user_password=" + Password + "&issue=" + App.SelRassegna.id.ToString() + "&action=tagslineare";
+            string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + App.SelRassegna.id.ToString() + "&action=tagslineare";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
             string strOut; bool err = req.GetResponse(out strOut);
@@ -241,6 +243,7 @@ namespace MyRassegna.Models
             foreach (string key in tmp.Keys)
             {
                 App.SelectedTags.Add(tmp[key]);
+                tmp1.Add(tmp[key].tag);
             }
             return tmp1;
         }
@@ -270,12 +273,12 @@ namespace MyRassegna.Models
 
             req.Create("https://www.lorvilin.com/" + App.SelMonitoraggio + "/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
 
-            string str = "user_email=" + Username + "&user_password=" + Password + "&issue=" + App.SelRassegna.id.ToString() + "&action=capitoli";
+            string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + App.SelRassegna.id.ToString() + "&action=capitoli";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
             string strOut; bool err = req.GetResponse(out strOut);
 
-            App.SelRassegna.capitoli = JsonConvert.DeserializeObject<List<clCapitolo>>(strOut);
+            App.SelRassegna.capitoli = JsonConvert.DeserializeObject<List<clCapitolo>>(err ? strOut : "[]");
         }
 
         /// <summary>
@@ -298,7 +301,7 @@ namespace MyRassegna.Models
 
                 req.Create("https://www.lorvilin.com/" + monitoraggio + "/mobile.php", "application/x-www-form-urlencoded", "POST", -1);
 
-                string str = "user_email=" + Username + "&user_password=" + Password + "&issue=" + rassegna_id + "&action=rassegna";
+                string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + rassegna_id + "&action=rassegna";
                 var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
                 req.WriteToStream(requestBytes, 0, requestBytes.Length);
                 string strOut; bool err = req.GetResponse(out strOut);
@@ -337,7 +340,7 @@ namespace MyRassegna.Models
                         tipoFonte = uTipoFonte
                     });
                 }
-                App.db.bulckInsertRassegna(sql);
+                if (tmp.Count > 0) App.db.bulckInsertRassegna(sql);
                 return new myItemRassegne { id = int.Parse(rassegna_id) };
             }
             catch (System.Exception)
@@ -409,12 +412,12 @@ namespace MyRassegna.Models
             string str;
             if (App.SelRassegna.id != 0)
             {
-                str = "user_email=" + Username + "&user_password=" + Password + "&issue=" + App.SelRassegna.id.ToString() + "&action=rassegna";
+                str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + App.SelRassegna.id.ToString() + "&action=rassegna";
             }
             else
             {
                 string mydate = App.SelRassegna.data.ToString("yyyyMMdd");
-                str = "user_email=" + Username + "&user_password=" + Password + "&data=" + mydate + "&action=rassegna";
+                str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&data=" + mydate + "&action=rassegna";
             }
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
@@ -454,7 +457,7 @@ namespace MyRassegna.Models
                     tipoFonte = uTipoFonte
                 });
             }
-            App.db.bulckInsertRassegna(sql);
+            if (tmp.Count > 0) App.db.bulckInsertRassegna(sql);
         }
         /// <summary>
         /// Recupera la rassegna dei preferiti   
