@@ -10,11 +10,11 @@ namespace MyRassegna.Tests
 {
     public class ReadingTests
     {
-        /// <summary>Logs in with the account's right password and waits for its topics.</summary>
-        internal static Monitoraggi Login(AppRun app)
+        /// <summary>Logs in with the password (the account's right one unless given) and waits for its topics.</summary>
+        internal static Monitoraggi Login(AppRun app, string password = AppRun.Password)
         {
             app.WaitFor<MainPage>();
-            app.Ui(() => { app.Find<Entry>("User").Text = AppRun.User; app.Find<Entry>("Pass").Text = AppRun.Password; });
+            app.Ui(() => { app.Find<Entry>("User").Text = AppRun.User; app.Find<Entry>("Pass").Text = password; });
             app.Click("Entra");
             return app.WaitFor<Monitoraggi>();
         }
@@ -22,9 +22,15 @@ namespace MyRassegna.Tests
         internal static ListView List(AppRun app) => app.Find<ListView>("listView");
 
         /// <summary>Logs in, opens the topic "Comune di Demo" and waits for its reviews.</summary>
-        internal static Rassegne OpenRassegne(AppRun app)
+        internal static Rassegne OpenRassegne(AppRun app, string password = AppRun.Password)
         {
-            Login(app);
+            Login(app, password);
+            return OpenTopic(app);
+        }
+
+        /// <summary>From the topics, opens "Comune di Demo" and waits for its reviews.</summary>
+        internal static Rassegne OpenTopic(AppRun app)
+        {
             var list = List(app);
             app.Select(list, app.Items<clItemMonitoraggio>(list).Single(m => m.lower == "comune-demo"));
             return WaitForRassegne(app);
@@ -87,11 +93,7 @@ namespace MyRassegna.Tests
             try
             {
                 account.Password = "Rossi&2026+";
-                app.WaitFor<MainPage>();
-                app.Ui(() => { app.Find<Entry>("User").Text = AppRun.User; app.Find<Entry>("Pass").Text = account.Password; });
-                app.Click("Entra");
-                app.WaitFor<Monitoraggi>();
-                app.Select(List(app), app.Items<clItemMonitoraggio>(List(app)).Single(m => m.lower == "comune-demo"));
+                OpenRassegne(app, account.Password);
                 OpenChapter(app, "Giunta");
                 Assert.Equal(new[] { 1021 }, app.Items<myItemRassegna>(List(app)).Select(a => a.id));
             }

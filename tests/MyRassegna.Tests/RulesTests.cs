@@ -64,9 +64,7 @@ namespace MyRassegna.Tests
             try
             {
                 Environment.SetEnvironmentVariable("MYRASSEGNA_SERVER", "http://127.0.0.1:1");
-                var list = ReadingTests.List(app);
-                app.Select(list, app.Items<Models.clItemMonitoraggio>(list).Single(m => m.lower == "comune-demo"));
-                ReadingTests.WaitForRassegne(app);
+                ReadingTests.OpenTopic(app);
                 Assert.Equal(new[] { 102, 101, 100 }, app.Items<myItemRassegne>(ReadingTests.List(app)).Select(r => r.id));
                 ReadingTests.OpenCapitoli(app);
                 Assert.Empty(app.Items<Models.clCapitolo>(ReadingTests.List(app)));
