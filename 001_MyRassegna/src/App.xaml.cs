@@ -75,18 +75,18 @@ namespace MyRassegna
                     try
                     {
                         // A missing key leaves the value null, and casting null to string gives
-                        // null. So dd and mm may be null when they reach DirectOpenRassegna.
+                        // null. So both may be null when they reach DirectOpenRassegna.
                         p.Data.TryGetValue("click_action", out var myValue);
 
                         p.Data.TryGetValue("monitoraggio", out var myValue1);
 
-                        string dd = (string)myValue;
+                        string rassegna_id = (string)myValue;
 
-                        string mm = (string)myValue1;
+                        string monitoraggio = (string)myValue1;
 
-                        myItemRassegne mir = myRassegna.DirectOpenRassegna(mm, dd);
+                        myItemRassegne mir = myRassegna.DirectOpenRassegna(monitoraggio, rassegna_id);
 
-                        SelMonitoraggio = mm;
+                        SelMonitoraggio = monitoraggio;
 
                         SelRassegna = mir;
                         // This stores the moment the notification was opened, not the review's own
@@ -128,13 +128,13 @@ namespace MyRassegna
 
                     p.Data.TryGetValue("monitoraggio", out var myValue1);
 
-                    string dd = (string)myValue;
+                    string rassegna_id = (string)myValue;
 
-                    string mm = (string)myValue1;
+                    string monitoraggio = (string)myValue1;
 
-                    myItemRassegne mir = myRassegna.DirectOpenRassegna(mm, dd);
+                    myItemRassegne mir = myRassegna.DirectOpenRassegna(monitoraggio, rassegna_id);
 
-                    SelMonitoraggio = mm;
+                    SelMonitoraggio = monitoraggio;
 
                     SelRassegna = mir;
                     SelRassegnaDate = DateTime.Now.ToString();

@@ -93,11 +93,11 @@ namespace MyRassegna
                         strIndex = html.IndexOf('>', strIndex);
                     else if (strIndex != -1)
                     {
-                        string alwaysLowerFind = html.Substring(strIndex, App.SearchText.Length);
+                        string found = html.Substring(strIndex, App.SearchText.Length);
 
-                        var body = "<span style='background-color: yellow'>" + alwaysLowerFind + "</span>";
+                        var body = "<span style='background-color: yellow'>" + found + "</span>";
 
-                        html = html.Substring(0, strIndex) + "<span style='background-color: yellow'>" + alwaysLowerFind + "</span>" + html.Substring(strIndex + alwaysLowerFind.Length);
+                        html = html.Substring(0, strIndex) + "<span style='background-color: yellow'>" + found + "</span>" + html.Substring(strIndex + found.Length);
 
                         // Skips past the span just inserted, so the same match is not found again.
                         // With a 4-character term at index 10, the next search starts at 10 + 39 +

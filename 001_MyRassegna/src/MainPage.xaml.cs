@@ -258,7 +258,7 @@ namespace MyRassegna
 		{
 			Navigation.PushAsync(new Impostazioni());
 		}
-		private void Accessibility_Activated_1(object sender, EventArgs e)
+		private void Accessibility_Activated(object sender, EventArgs e)
 		{
 			// Accessibility settings open modally, unlike the other pages, which are pushed on the
 			// navigation stack.

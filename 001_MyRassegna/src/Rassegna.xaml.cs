@@ -29,7 +29,7 @@ namespace MyRassegna
             lRassegna.clear = new Command((object s) => { resetta_Clicked(s, EventArgs.Empty); });
             lRassegna.clear_autore = new Command((object s) => { resetta_autore_Clicked(s, EventArgs.Empty); });
             lRassegna.clear_fonte = new Command((object s) => { resetta_fonte_Clicked(s, EventArgs.Empty); });
-            MessagingCenter.Subscribe<SelectArgomento>(this, "Hi", ed);
+            MessagingCenter.Subscribe<SelectArgomento>(this, "Hi", Argomento_Selected);
 
             Models.Impostazioni appSetting = new Models.Impostazioni();
             appSetting.Load();
@@ -320,7 +320,7 @@ namespace MyRassegna
             await Navigation.PushModalAsync(new SelectArgomento());
         }
 
-        private void ed(SelectArgomento sender1)
+        private void Argomento_Selected(SelectArgomento sender)
         {
             if (App.selectedArgomento == "" || App.selectedArgomento == "Seleziona Argomento")
             {

@@ -46,20 +46,20 @@ namespace MyRassegna
             App.SelIndexRassegna = lRassegna.Items.IndexOf((myItemRassegna)e.SelectedItem);
             // Clearing the selection lets the same row be tapped again.
             listView.SelectedItem = null;
-            myItemRassegna her = (myItemRassegna)e.SelectedItem;
+            myItemRassegna item = (myItemRassegna)e.SelectedItem;
 
             // Uses pdate, the unformatted DateTime, rather than the display string.
             App.SelArticolo = new ItemRassegna()
             {
-                id = her.id,
-                titolo = her.titolo,
-                autore = her.autore,
-                link = her.link,
-                linkImmagine = her.linkImmagine,
-                publishingDate = her.pdate,
-                tag = her.tag,
-                completo = her.completo,
-                tipoFonte = her.tipoFonte
+                id = item.id,
+                titolo = item.titolo,
+                autore = item.autore,
+                link = item.link,
+                linkImmagine = item.linkImmagine,
+                publishingDate = item.pdate,
+                tag = item.tag,
+                completo = item.completo,
+                tipoFonte = item.tipoFonte
             };
             Navigation.PushAsync(new Dettaglio());
         }

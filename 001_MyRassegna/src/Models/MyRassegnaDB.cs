@@ -194,7 +194,7 @@ namespace MyRassegna.Models
             }
         }
 
-        public void bulckInsertRassegna(string sql)
+        public void bulkInsertRassegna(string sql)
         {
             connection.Query<clRassegnaTB>(sql);
         }

@@ -62,7 +62,7 @@ namespace MyRassegna.Models
             ICustomWebRequest req = DependencyService.Get<ICustomWebRequest>(DependencyFetchTarget.NewInstance);
 
             req.Create("http://demo.syvifen.it/myrassegna/index.php?Token=" + Token, "application/x-www-form-urlencoded", "GET", -1);
-            string strOut; bool err = req.GetResponse(out strOut);
+            string strOut; bool ok = req.GetResponse(out strOut);
         }
         /// <summary>
         /// UpdateToken
@@ -75,7 +75,7 @@ namespace MyRassegna.Models
             string str = "user_email=" + WebUtility.UrlEncode(Username) + "&token=" + Token + "&action=token";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
-            string strOut; bool err = req.GetResponse(out strOut);
+            string strOut; bool ok = req.GetResponse(out strOut);
             return true;
         }
 
@@ -95,7 +95,7 @@ namespace MyRassegna.Models
             string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&action=monitoraggi";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
-            string strOut; bool err = req.GetResponse(out strOut);
+            string strOut; bool ok = req.GetResponse(out strOut);
             int i = 0;
             try
             {
@@ -179,10 +179,10 @@ namespace MyRassegna.Models
             string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&action=ultimi7&num=30";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
-            string strOut; bool err = req.GetResponse(out strOut);
+            string strOut; bool ok = req.GetResponse(out strOut);
 
             // Without an answer the reviews already stored are listed.
-            List<ItemRassegne> tmp = err ? JsonConvert.DeserializeObject<List<ItemRassegne>>(strOut) : new List<ItemRassegne>();
+            List<ItemRassegne> tmp = ok ? JsonConvert.DeserializeObject<List<ItemRassegne>>(strOut) : new List<ItemRassegne>();
             for (int i = 0; i < tmp.Count; i++)
             {
                 if (tmp[i].data != tmp[i].modificato)
@@ -226,7 +226,7 @@ namespace MyRassegna.Models
             string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + App.SelRassegna.id.ToString() + "&action=tagslineare";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
-            string strOut; bool err = req.GetResponse(out strOut);
+            string strOut; bool ok = req.GetResponse(out strOut);
 
             Dictionary<string, TagItem> tmp;
             try
@@ -276,9 +276,9 @@ namespace MyRassegna.Models
             string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + App.SelRassegna.id.ToString() + "&action=capitoli";
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
-            string strOut; bool err = req.GetResponse(out strOut);
+            string strOut; bool ok = req.GetResponse(out strOut);
 
-            App.SelRassegna.capitoli = JsonConvert.DeserializeObject<List<clCapitolo>>(err ? strOut : "[]");
+            App.SelRassegna.capitoli = JsonConvert.DeserializeObject<List<clCapitolo>>(ok ? strOut : "[]");
         }
 
         /// <summary>
@@ -304,7 +304,7 @@ namespace MyRassegna.Models
                 string str = "user_email=" + WebUtility.UrlEncode(Username) + "&user_password=" + WebUtility.UrlEncode(Password) + "&issue=" + rassegna_id + "&action=rassegna";
                 var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
                 req.WriteToStream(requestBytes, 0, requestBytes.Length);
-                string strOut; bool err = req.GetResponse(out strOut);
+                string strOut; bool ok = req.GetResponse(out strOut);
 
                 List<ItemRassegna> tmp = JsonConvert.DeserializeObject<List<ItemRassegna>>(strOut);
                 rassegna.Items.Clear();
@@ -340,7 +340,7 @@ namespace MyRassegna.Models
                         tipoFonte = uTipoFonte
                     });
                 }
-                if (tmp.Count > 0) App.db.bulckInsertRassegna(sql);
+                if (tmp.Count > 0) App.db.bulkInsertRassegna(sql);
                 return new myItemRassegne { id = int.Parse(rassegna_id) };
             }
             catch (System.Exception)
@@ -421,7 +421,7 @@ namespace MyRassegna.Models
             }
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(str);
             req.WriteToStream(requestBytes, 0, requestBytes.Length);
-            string strOut; bool err = req.GetResponse(out strOut);
+            string strOut; bool ok = req.GetResponse(out strOut);
 
             List<ItemRassegna> tmp = JsonConvert.DeserializeObject<List<ItemRassegna>>(strOut);
             rassegna.Items.Clear();
@@ -457,7 +457,7 @@ namespace MyRassegna.Models
                     tipoFonte = uTipoFonte
                 });
             }
-            if (tmp.Count > 0) App.db.bulckInsertRassegna(sql);
+            if (tmp.Count > 0) App.db.bulkInsertRassegna(sql);
         }
         /// <summary>
         /// Recupera la rassegna dei preferiti   
