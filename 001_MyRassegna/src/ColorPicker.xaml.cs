@@ -42,9 +42,7 @@ namespace MyRassegna
             int r = (int)(rSlider.Value * 255);
             int g = (int)(gSlider.Value * 255);
             int b = (int)(bSlider.Value * 255);
-            string sHex = String.Format("{0:X2}{1:X2}{2:X2}", r, g, b);
-
-            hexColor.Text = sHex;
+            hexColor.Text = String.Format("{0:X2}{1:X2}{2:X2}", r, g, b);
         }
 
         void gSlider_ValueChanged(System.Object sender, Xamarin.Forms.ValueChangedEventArgs e)
@@ -54,9 +52,7 @@ namespace MyRassegna
             int r = (int)(rSlider.Value * 255);
             int g = (int)(gSlider.Value * 255);
             int b = (int)(bSlider.Value * 255);
-            string sHex = String.Format("{0:X2}{1:X2}{2:X2}", r, g, b);
-
-            hexColor.Text = sHex;
+            hexColor.Text = String.Format("{0:X2}{1:X2}{2:X2}", r, g, b);
         }
 
         void bSlider_ValueChanged(System.Object sender, Xamarin.Forms.ValueChangedEventArgs e)
@@ -66,9 +62,7 @@ namespace MyRassegna
             int r = (int)(rSlider.Value * 255);
             int g = (int)(gSlider.Value * 255);
             int b = (int)(bSlider.Value * 255);
-            string sHex = String.Format("{0:X2}{1:X2}{2:X2}", r, g, b);
-
-            hexColor.Text = sHex;
+            hexColor.Text = String.Format("{0:X2}{1:X2}{2:X2}", r, g, b);
         }
 
      

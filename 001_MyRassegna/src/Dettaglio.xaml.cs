@@ -63,7 +63,7 @@ namespace MyRassegna
                 link = App.SelArticolo.link,
                 linkImmagine = App.SelArticolo.linkImmagine,
                 completo = App.SelArticolo.completo,
-                autore = (App.SelArticolo.autore != null && App.SelArticolo.autore != "") ? App.SelArticolo.autore : App.SelArticolo.autore,
+                autore = App.SelArticolo.autore,
                 publishingDate = App.SelArticolo.publishingDate.ToString("dd/MM/yyyy"),
                 tag = App.SelArticolo.tag,
                 tipoFonte = App.SelArticolo.tipoFonte,
@@ -97,7 +97,7 @@ namespace MyRassegna
 
                         var body = "<span style='background-color: yellow'>" + found + "</span>";
 
-                        html = html.Substring(0, strIndex) + "<span style='background-color: yellow'>" + found + "</span>" + html.Substring(strIndex + found.Length);
+                        html = html.Substring(0, strIndex) + body + html.Substring(strIndex + found.Length);
 
                         // Skips past the span just inserted, so the same match is not found again.
                         // With a 4-character term at index 10, the next search starts at 10 + 39 +

@@ -221,7 +221,7 @@ namespace MyRassegna
 				// The search starts from the smallest DateTime, so any real date replaces it. Only
 				// a strictly later date moves the index, so ties keep the first entry. For dates
 				// 3, 7, 7 the index becomes 1. On an empty list the index stays 0.
-				System.DateTime maxD = new System.DateTime(1, 1, 1);
+				System.DateTime maxD = System.DateTime.MinValue;
 				int iCont = 0;
 				foreach (ItemRassegne r in lRas)
 				{

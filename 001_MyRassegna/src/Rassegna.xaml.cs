@@ -63,8 +63,7 @@ namespace MyRassegna
             }
             catch (Exception e)
             {
-                string s = e.Message;
-                await DisplayAlert("Errore0", s, "Ok");
+                await DisplayAlert("Errore0", e.Message, "Ok");
             }
             
             try

@@ -76,8 +76,7 @@ namespace MyRassegna
             }
             catch (Exception ex)
             {
-                string mess = ex.Message;
-                await DisplayAlert("Errore", mess, "Ok");
+                await DisplayAlert("Errore", ex.Message, "Ok");
             }
             // Runs even when the load failed, listing whatever the rassegna already holds. A null
             // collection ends in this second alert.
@@ -104,8 +103,7 @@ namespace MyRassegna
             }
             catch (Exception ex)
             {
-                string mess = ex.Message;
-                await DisplayAlert("Errore", mess, "Ok");
+                await DisplayAlert("Errore", ex.Message, "Ok");
             }
 
         }

@@ -192,8 +192,7 @@ namespace MyRassegna
                     minDal = App.myRassegna.rassegne.Items.ElementAt(i).data;
             }
 
-            IComparer<myItemRassegne> myComparerClass = new MyOrderingClass();
-            mvd.Items.Sort(myComparerClass);
+            mvd.Items.Sort(new MyOrderingClass());
 
             // Binding the filled view model triggers OnBindingContextChanged, which styles the new
             // items.

@@ -231,9 +231,7 @@ namespace MyRassegna
             // above returns on. This lets the same topic be chosen again later.
             this.listView.SelectedItem = null;
 
-            string kk = cap;
-
-            App.selectedArgomento = kk;
+            App.selectedArgomento = cap;
             Navigation.PushAsync(new Rassegna());
         }
 

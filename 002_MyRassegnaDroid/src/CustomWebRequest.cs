@@ -79,12 +79,12 @@ namespace MyRassegna.Droid
 
             try
             {
-                using (var response2 = (HttpWebResponse)request.GetResponse())
+                using (var response = (HttpWebResponse)request.GetResponse())
                 {
 
                     // Only an exact 200 counts; redirects that are not followed and other 2xx
                     // codes return false.
-                    return ((int)response2.StatusCode == 200);
+                    return (response.StatusCode == HttpStatusCode.OK);
                 }
             }
             catch (WebException)

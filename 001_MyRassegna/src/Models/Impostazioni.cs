@@ -81,7 +81,6 @@ namespace MyRassegna.Models
         public Impostazioni()
         {
             monitoraggio = "";
-            IFileHelper h = DependencyService.Get<IFileHelper>();
         }
 
         /// <summary>

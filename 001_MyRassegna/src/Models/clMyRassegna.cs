@@ -314,30 +314,22 @@ namespace MyRassegna.Models
                     sql += "(\"" + SqlText(monitoraggio) + "\", " + int.Parse(rassegna_id).ToString() + ", " + tmp[i].id.ToString() + ",\"" + SqlText(tmp[i].titolo) + "\", \"" + SqlText(tmp[i].link) + "\", \"" + SqlText(tmp[i].linkImmagine)
                         + "\", \"" + SqlText(tmp[i].completo) + "\"" + ", \"" + SqlText(tmp[i].autore) + "\", \"" + SqlText(tmp[i].tag) + "\"," + tmp[i].tagId.ToString() + ", \"" + tmp[i].publishingDate.ToString() + "\", \""
                         + SqlText(tmp[i].tipoFonte) + "\" )" + (i < tmp.Count - 1 ? "," : ";");
-                    int uid = tmp[i].id;
                     byte[] databytes = System.Convert.FromBase64String(tmp[i].titolo);
                     string uTitolo = System.Text.Encoding.UTF8.GetString(databytes, 0, databytes.Length);
                     databytes = System.Convert.FromBase64String(tmp[i].completo);
                     string uCompleto = System.Text.Encoding.UTF8.GetString(databytes, 0, databytes.Length);
-                    string uAutore = tmp[i].autore;
-                    string uTag = tmp[i].tag;
-                    int uTagId = tmp[i].tagId;
-                    System.DateTime uPublishingDate = tmp[i].publishingDate;
-                    string uLink = tmp[i].link;
-                    string uLinkImmagine = tmp[i].linkImmagine;
-                    string uTipoFonte = tmp[i].tipoFonte;
                     rassegna.Items.Add(new ItemRassegna
                     {
-                        id = uid,
-                        tag = uTag,
-                        tagId = uTagId,
+                        id = tmp[i].id,
+                        tag = tmp[i].tag,
+                        tagId = tmp[i].tagId,
                         titolo = uTitolo,
                         completo = uCompleto,
-                        autore = uAutore,
-                        publishingDate = uPublishingDate,
-                        link = uLink,
-                        linkImmagine = uLinkImmagine,
-                        tipoFonte = uTipoFonte
+                        autore = tmp[i].autore,
+                        publishingDate = tmp[i].publishingDate,
+                        link = tmp[i].link,
+                        linkImmagine = tmp[i].linkImmagine,
+                        tipoFonte = tmp[i].tipoFonte
                     });
                 }
                 if (tmp.Count > 0) App.db.bulkInsertRassegna(sql);
@@ -363,30 +355,22 @@ namespace MyRassegna.Models
                 rassegna.Items.Clear();
                 foreach (clRassegnaTB r in recs)
                 {
-                    int uid = r.id;
                     byte[] databytes = System.Convert.FromBase64String(r.titolo);
                     string uTitolo = System.Text.Encoding.UTF8.GetString(databytes, 0, databytes.Length);
                     databytes = System.Convert.FromBase64String(r.completo);
                     string uCompleto = System.Text.Encoding.UTF8.GetString(databytes, 0, databytes.Length);
-                    string uAutore = r.autore;
-                    string uTag = r.tag;
-                    int uTagId = r.tagId;
-                    System.DateTime uPublishingDate = r.publishingDate;
-                    string uLink = r.link;
-                    string uLinkImmagine = r.linkImmagine;
-                    string uTipoFonte = r.tipoFonte;
                     rassegna.Items.Add(new ItemRassegna
                     {
-                        id = uid,
-                        tag = uTag,
-                        tagId = uTagId,
+                        id = r.id,
+                        tag = r.tag,
+                        tagId = r.tagId,
                         titolo = uTitolo,
                         completo = uCompleto,
-                        autore = uAutore,
-                        publishingDate = uPublishingDate,
-                        link = uLink,
-                        linkImmagine = uLinkImmagine,
-                        tipoFonte = uTipoFonte
+                        autore = r.autore,
+                        publishingDate = r.publishingDate,
+                        link = r.link,
+                        linkImmagine = r.linkImmagine,
+                        tipoFonte = r.tipoFonte
                     });
                 }
                 return;
@@ -431,30 +415,22 @@ namespace MyRassegna.Models
                 sql += "(\"" + SqlText(App.SelMonitoraggio) + "\", " + App.SelRassegna.id.ToString() + ", " + tmp[i].id.ToString() + ",\"" + SqlText(tmp[i].titolo) + "\", \"" + SqlText(tmp[i].link) + "\", \"" + SqlText(tmp[i].linkImmagine)
                     + "\", \"" + SqlText(tmp[i].completo) + "\"" + ", \"" + SqlText(tmp[i].autore) + "\", \"" + SqlText(tmp[i].tag) + "\"," + tmp[i].tagId.ToString() + ", \"" + tmp[i].publishingDate.ToString() + "\", \""
                     + SqlText(tmp[i].tipoFonte) + "\" )" + (i < tmp.Count - 1 ? "," : ";");
-                int uid = tmp[i].id;
                 byte[] databytes = System.Convert.FromBase64String(tmp[i].titolo);
                 string uTitolo = System.Text.Encoding.UTF8.GetString(databytes, 0, databytes.Length);
                 databytes = System.Convert.FromBase64String(tmp[i].completo);
                 string uCompleto = System.Text.Encoding.UTF8.GetString(databytes, 0, databytes.Length);
-                string uAutore = tmp[i].autore;
-                string uTag = tmp[i].tag;
-                int uTagId = tmp[i].tagId;
-                System.DateTime uPublishingDate = tmp[i].publishingDate;
-                string uLink = tmp[i].link;
-                string uLinkImmagine = tmp[i].linkImmagine;
-                string uTipoFonte = tmp[i].tipoFonte;
                 rassegna.Items.Add(new ItemRassegna
                 {
-                    id = uid,
-                    tag = uTag,
-                    tagId = uTagId,
+                    id = tmp[i].id,
+                    tag = tmp[i].tag,
+                    tagId = tmp[i].tagId,
                     titolo = uTitolo,
                     completo = uCompleto,
-                    autore = uAutore,
-                    publishingDate = uPublishingDate,
-                    link = uLink,
-                    linkImmagine = uLinkImmagine,
-                    tipoFonte = uTipoFonte
+                    autore = tmp[i].autore,
+                    publishingDate = tmp[i].publishingDate,
+                    link = tmp[i].link,
+                    linkImmagine = tmp[i].linkImmagine,
+                    tipoFonte = tmp[i].tipoFonte
                 });
             }
             if (tmp.Count > 0) App.db.bulkInsertRassegna(sql);
@@ -470,26 +446,17 @@ namespace MyRassegna.Models
             {
                 foreach (clPreferitiTB r in recs)
                 {
-                    int uid = r.id;
-                    string uTag = r.tag;
-                    string uTitolo = r.titolo;
-                    string uCompleto = r.completo;
-                    string uAutore = r.autore;
-                    System.DateTime uPublishingDate = r.publishingDate;
-                    string uLink = r.link;
-                    string uLinkImmagine = r.linkImmagine;
-                    string uTipoFonte = r.tipoFonte;
                     preferiti.Items.Add(new ItemRassegna
                     {
-                        id = uid,
-                        tag = uTag,
-                        titolo = uTitolo,
-                        completo = uCompleto,
-                        autore = uAutore,
-                        publishingDate = uPublishingDate,
-                        link = uLink,
-                        linkImmagine = uLinkImmagine,
-                        tipoFonte = uTipoFonte
+                        id = r.id,
+                        tag = r.tag,
+                        titolo = r.titolo,
+                        completo = r.completo,
+                        autore = r.autore,
+                        publishingDate = r.publishingDate,
+                        link = r.link,
+                        linkImmagine = r.linkImmagine,
+                        tipoFonte = r.tipoFonte
                     });
                 }
                 return;
