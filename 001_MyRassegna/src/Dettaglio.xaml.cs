@@ -35,6 +35,11 @@ namespace MyRassegna
 		/// OnDisappearing while the page is rebuilt.
 		/// </summary>
 		bool bfont = false;
+		/// <summary>
+		/// The scale in force when the article was opened from a list. Leaving the page returns
+		/// App.FontSize to it, and the pages that the font, Prev and Next handlers build keep it.
+		/// </summary>
+		int openingFontSize = App.FontSize;
         Color ColorGray;
         Color ColorTitle;
         Color ColorText;
@@ -193,7 +198,7 @@ namespace MyRassegna
         {
             App.FontSize = App.FontSize * 2;
             bfont = true;
-            var newPage = new Dettaglio();
+            var newPage = new Dettaglio { openingFontSize = openingFontSize };
             Navigation.InsertPageBefore(newPage, this);
             Navigation.PopAsync();
         }
@@ -202,7 +207,7 @@ namespace MyRassegna
         {
             if (App.FontSize > 1) App.FontSize = App.FontSize / 2;
             bfont = true;
-            var newPage = new Dettaglio();
+            var newPage = new Dettaglio { openingFontSize = openingFontSize };
             Navigation.InsertPageBefore(newPage, this);
             Navigation.PopAsync();
         }
@@ -212,7 +217,7 @@ namespace MyRassegna
             // The index is clamped at 0. On the first article, the same article is reloaded.
             if (App.SelIndexRassegna > 0) App.SelIndexRassegna--;
             App.SelArticolo = App.myRassegna.rassegna.Items.ElementAt(App.SelIndexRassegna);
-            App.FontSize = 1;
+            App.FontSize = openingFontSize;
             var newPage = new Dettaglio();
             Navigation.InsertPageBefore(newPage, this);
             Navigation.PopAsync();
@@ -223,7 +228,7 @@ namespace MyRassegna
             // The index is clamped at the last item, so Next on the final article reloads it.
             if (App.SelIndexRassegna < App.myRassegna.rassegna.Items.Count - 1) App.SelIndexRassegna++;
             App.SelArticolo = App.myRassegna.rassegna.Items.ElementAt(App.SelIndexRassegna);
-            App.FontSize = 1;
+            App.FontSize = openingFontSize;
             var newPage = new Dettaglio();
             Navigation.InsertPageBefore(newPage, this);
             Navigation.PopAsync();
@@ -260,7 +265,7 @@ namespace MyRassegna
 
 		protected override bool OnBackButtonPressed()
 		{
-			App.FontSize = 1;
+			App.FontSize = openingFontSize;
             // Returning false lets the default back navigation proceed after the scale reset.
             return false;
 		}
@@ -272,7 +277,7 @@ namespace MyRassegna
 
             // Resets the scale on ordinary exits. This is skipped when a resize handler is
             // rebuilding the page.
-            if(!bfont) App.FontSize = 1;
+            if(!bfont) App.FontSize = openingFontSize;
         }
     }
 }

@@ -249,10 +249,17 @@ namespace MyRassegna.Tests
             app.Click("Next");
             app.WaitUntil(() => Screen.CurrentPage is Dettaglio d && d.FindByName<Label>("titolo").Text == "Il consiglio vota la mozione sul verde", "next article");
             Assert.Equal(1, app.Ui(() => Screen.CurrentPage.Navigation.NavigationStack.Count(p => p is Dettaglio)));
+            Assert.Contains("font-size: 36", app.Ui(() => ((HtmlWebViewSource)app.Find<WebView>("web").Source).Html));
             app.Click("Prev");
             app.WaitUntil(() => Screen.CurrentPage is Dettaglio d && d.FindByName<Label>("titolo").Text == "Bilancio, il sindaco difende i tagli", "previous article");
             app.Click("Prev");
             app.WaitUntil(() => Screen.CurrentPage is Dettaglio d && d.FindByName<Label>("titolo").Text == "Bilancio, il sindaco difende i tagli", "first article kept");
+
+            app.Back();
+            app.WaitFor<Rassegna>();
+            app.Back();
+            app.WaitFor<ViewCapitoli>();
+            Assert.All(app.Items<clCapitolo>(List(app)), c => Assert.Equal(28, c.FontSize));
         }
     }
 }
